@@ -1,5 +1,3 @@
-using DevExpress.Data.Filtering;
-using DevExpress.Persistent.Validation;
 using DevExpress.Xpo;
 
 

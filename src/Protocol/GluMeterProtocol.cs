@@ -67,17 +67,17 @@ namespace ZalbeDex.UploadMeterData.Protocol
             if (head > 0)
             {
                 byte[] abby = null;
-                queue.TryDequeue(head, out abby);
+                queue.TryDequeue(head, ref abby);
                 abby = null;
                 // The frame length counts both marks. Example: head 2 and tail 10 give 9 bytes.
                 int dlg = tail - head + 1;
-                queue.TryDequeue(dlg, out buff);
+                queue.TryDequeue(dlg, ref buff);
                 return buff;
             }
             else
             {
                 int dlg = tail - head + 1;
-                queue.TryDequeue(dlg, out buff);
+                queue.TryDequeue(dlg, ref buff);
                 return buff;
             }
 
@@ -170,7 +170,7 @@ namespace ZalbeDex.UploadMeterData.Protocol
                 {
                     byte[] subframe = null;
                     // The 0x1E separator itself is left out of each part.
-                    buffer.TryDequeue(buffer.Count - 1, out subframe);
+                    buffer.TryDequeue(buffer.Count - 1, ref subframe);
                     subpackages.Add(subframe);
                     buffer.Reset();
                 }
@@ -180,7 +180,7 @@ namespace ZalbeDex.UploadMeterData.Protocol
                     if (i == dataframe.Length)
                     {
                         byte[] subframe = null;
-                        buffer.TryDequeue(buffer.Count, out subframe);
+                        buffer.TryDequeue(buffer.Count, ref subframe);
                         subpackages.Add(subframe);
                         break;
                     }

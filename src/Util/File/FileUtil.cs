@@ -1,5 +1,3 @@
-using DevExpress.XtraGrid.Export;
-using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using log4net;
 using ZalbeDex.UploadMeterData.Data;

@@ -11,7 +11,7 @@ using System.Windows.Forms;
 using ZalbeDex.UploadMeterData.Views;
 
 namespace ZalbeDex.UploadMeterData.Util.observable {
-    public class ObservableUtil {
+    public static class ObservableUtil {
         private static readonly ILog _logger = LogManager.GetLogger(typeof(ObservableUtil));
         public static IDisposable Action<T>(IObservable<T> observable, Action<T> onSuccess) {
             return Action(
@@ -55,7 +55,7 @@ namespace ZalbeDex.UploadMeterData.Util.observable {
         /// <param name="onSuccess">On success.</param>
         /// <param name="onError">On error.</param>
         /// <param name="onCompleted">在 onSuccess 或 onError 之前执行, 随后释放订阅.</param>
-        public static void ActionDisposable<T>(IObservable<T> observable, Action<T> onSuccess, Action<Exception> onError, Action onCompleted) {
+        public static void ActionDisposable<T>(this IObservable<T> observable, Action<T> onSuccess, Action<Exception> onError, Action onCompleted) {
             IDisposable disposable = null;
             disposable = Action(observable, onSuccess, onError, () => {
                 onCompleted();

@@ -1,17 +1,13 @@
 using DevExpress.Mvvm;
-using DevExpress.XtraEditors;
 using log4net;
 using ZalbeDex.UploadMeterData.Model;
 using ZalbeDex.UploadMeterData.Util.File;
-using ZalbeDex.UploadMeterData.Util.net;
-using ZalbeDex.UploadMeterData.Util.net.http;
 using ZalbeDex.UploadMeterData.Util.observable;
 using ZalbeDex.UploadMeterData.View;
 using ZalbeDex.UploadMeterData.Views;
 using ZalbeDex.UploadMeterData.ViewModels.Mudule;
 using System;
 using System.Reactive.Linq;
-using DevExpress.Persistent.Validation;
 
 namespace ZalbeDex.UploadMeterData.ViewModels.Base
 {

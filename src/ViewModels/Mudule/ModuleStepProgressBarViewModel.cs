@@ -1,11 +1,5 @@
-using DevExpress.Data.Utils;
-using DevExpress.ExpressApp;
 using DevExpress.ExpressApp.SystemModule;
-using DevExpress.ExpressApp.Xpo;
 using DevExpress.Mvvm;
-using DevExpress.Tutorials;
-using DevExpress.XtraEditors;
-using DevExpress.XtraPrinting.Native;
 using log4net;
 using Microsoft.Win32;
 using ZalbeDex.UploadMeterData.Brokers;
@@ -19,7 +13,6 @@ using ZalbeDex.UploadMeterData.Properties;
 using ZalbeDex.UploadMeterData.Services;
 using ZalbeDex.UploadMeterData.Util.Convert;
 using ZalbeDex.UploadMeterData.Util.File;
-using ZalbeDex.UploadMeterData.Util.net;
 using ZalbeDex.UploadMeterData.Util.observable;
 using ZalbeDex.UploadMeterData.Util.Time;
 using ZalbeDex.UploadMeterData.View;
@@ -33,10 +26,8 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using DevExpress.ExpressApp.Layout;
 using DevExpress.XtraGrid.Views.Grid;
 using ZalbeDex.UploadMeterData.Data;
-using ZalbeDex.UploadMeterData.Util.net.http;
 using ZalbeDex.UploadMeterData.Views;
 
 namespace ZalbeDex.UploadMeterData.ViewModels.Mudule
@@ -180,7 +171,7 @@ namespace ZalbeDex.UploadMeterData.ViewModels.Mudule
                     // Every failure result is shown as the same not-found message.
                     if (res == CheckResult.ErrorDriver)
                         Error = StringId.NotFindMeter;
-                    else if (res == CheckResult.ErrorConnection || res == CheckResult.ErrorFindMeter || res == CheckResult.NormalConnect || res == CheckResult.ErrorResponse)
+                    else if (res == CheckResult.ErrorConnect || res == CheckResult.ErrorSn || res == CheckResult.ErrorName || res == CheckResult.ErrorTime)
                         Error = StringId.NotFindMeter;
                     else
                         if (!Regex.IsMatch(((_onCallMeter.MeterName)), this.CurrentSelectMeter.NameMatch))
@@ -406,7 +397,7 @@ namespace ZalbeDex.UploadMeterData.ViewModels.Mudule
         {
             // A silent check first; when not signed in, the user is asked to sign in and the
             // upload is abandoned even after signing in.
-            var lastLoginState = LoginService.Login(Settings.Default.UserName, silenceMode: false, showLoginDialog: false);
+            var lastLoginState = LoginService.Login(Settings.Default.UserName, fromUpload: false, showView: false);
 
             if (lastLoginState == false)
             {
@@ -414,7 +405,7 @@ namespace ZalbeDex.UploadMeterData.ViewModels.Mudule
                     Resources.component_messageDialog_title_tip, MessageButton.OK, MessageIcon.Information);
                 if(dialogResult == MessageResult.OK)
                 {
-                    LoginService.Login(Settings.Default.UserName, silenceMode: true, showLoginDialog: true);
+                    LoginService.Login(Settings.Default.UserName, fromUpload: true, showView: true);
                     return false;
                 }
             }

@@ -1,0 +1,10 @@
+namespace ZalbeDex.UploadMeterData.Brokers
+{
+    /// <summary>
+    /// Receives each record as the transfer parses it.
+    /// </summary>
+    public interface IGluTestResultModeView
+    {
+        void AddModel(IGluTestResultModel model);
+    }
+}
