@@ -71,6 +71,14 @@ namespace DevExpress.Mvvm
             }
         }
 
+        public void UnregisterService(object service)
+        {
+            lock (_services)
+            {
+                _services.RemoveAll(s => s.Value == service);
+            }
+        }
+
         public T GetService<T>() where T : class
         {
             return (T)GetService(typeof(T), null, ServiceSearchMode.PreferLocal);

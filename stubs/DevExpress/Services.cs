@@ -97,8 +97,9 @@ namespace DevExpress.Utils.MVVM.Services
         public void Close(bool force = true)
         {
             _forced = force;
+            // A modal flyout under another one (the wait flyout over the sign-in) ends its loop by its result.
+            _form.DialogResult = DialogResult.Cancel;
             _form.Close();
-            _forced = false;
         }
 
         void IDocumentOwner.Close(IDocumentContent documentContent, bool force)
