@@ -37,6 +37,7 @@ public class AppFixture : IDisposable {
             port.ToString(), WriteCloudData());
         WaitForLine(_cloud, "listening");
         WriteConfig(CloudUrl);
+        SerialHost.MonoSerialEvents.Apply();
         InvoiceHelper.RescheduleAppointments().Wait();
 
         var shown = new ManualResetEventSlim();
@@ -70,9 +71,9 @@ public class AppFixture : IDisposable {
         }
     }
 
-    /// <summary>The view of type T in an open flyout, or null.</summary>
+    /// <summary>The view of type T in the flyout opened last, or null.</summary>
     public T OpenView<T>() where T : Control => Ui(() => Application.OpenForms.Cast<Form>()
-        .Select(form => form.Controls.OfType<T>().FirstOrDefault()).FirstOrDefault(view => view != null && view.Visible));
+        .Select(form => form.Controls.OfType<T>().FirstOrDefault()).LastOrDefault(view => view != null && view.Visible));
 
     /// <summary>The sign-in view that is open, else one opened as LoginService.Login(name) opens it.</summary>
     public LoginView LoginView(bool startPage = false) {

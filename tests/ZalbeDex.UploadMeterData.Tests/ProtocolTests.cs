@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using SuperProtocol.Analyzer.Common.Buffer;
 using Xunit;
 using ZalbeDex.UploadMeterData.Device.Protocol;

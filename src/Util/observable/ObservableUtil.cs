@@ -59,7 +59,7 @@ namespace ZalbeDex.UploadMeterData.Util.observable {
             IDisposable disposable = null;
             disposable = Action(observable, onSuccess, onError, () => {
                 onCompleted();
-                disposable.Dispose();
+                disposable?.Dispose();
             });
         }
         /// <summary>
