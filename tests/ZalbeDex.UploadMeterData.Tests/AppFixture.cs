@@ -79,7 +79,7 @@ public class AppFixture : IDisposable {
     public LoginView LoginView(bool startPage = false) {
         LoginView view = OpenView<LoginView>();
         if (view != null && (!startPage || view.ViewModel.IsInStartPage)) return view;
-        if (view != null) Ui(() => view.FindForm().Close());
+        if (view != null) Close(view);
         if (startPage) {
             var session = ServiceContainer.Default.GetService<ISecuredObjectSpaceService>();
             if (session != null) ServiceContainer.Default.UnregisterService(session);
@@ -89,7 +89,17 @@ public class AppFixture : IDisposable {
         return view;
     }
 
-    /// <summary>Config/AppConfig.json of the default meters, the server at url and short device timeouts.</summary>
+    /// <summary>Closes the flyout showing view as its user would, and waits until it is gone.</summary>
+    public void Close(Control view) {
+        Form form = Ui(() => view.FindForm());
+        Ui(() => form.Close());
+        WaitUntil(() => !Ui(() => form.Visible), "flyout closed");
+    }
+
+    /// <summary>
+    /// Config/AppConfig.json of the default meters, the server at url and short device timeouts; the
+    /// delay before each meter command stays a second, as the meter check's decode passes need it.
+    /// </summary>
     public static void WriteConfig(string url) {
         string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "AppConfig.json");
         File.Delete(path);
@@ -97,7 +107,6 @@ public class AppFixture : IDisposable {
         var config = AppConfig.Instance.Config;
         config.ServerConfig.AuthUrl = config.ServerConfig.DataUrl = url;
         config.ServerConfig.NetAccessTimeout = 5;
-        config.TransmissionConfig.ActionDelay = 0;
         config.TransmissionConfig.ResponseTimeout = 2;
         config.TransmissionConfig.RecordsResponseTimeout = 8;
         File.WriteAllText(path, JsonConvertUtil.ToJsonString(config));

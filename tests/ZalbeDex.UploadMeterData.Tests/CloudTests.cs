@@ -118,8 +118,7 @@ public class CloudTests {
             Assert.True(expired);
         }
         AppFixture.WaitUntil(() => _app.OpenView<Views.LoginView>() != null, "sign-in view opened again");
-        var view = _app.OpenView<Views.LoginView>();
-        _app.Ui(() => view.FindForm().Close());
+        _app.Close(_app.OpenView<Views.LoginView>());
     }
 
     [Fact]

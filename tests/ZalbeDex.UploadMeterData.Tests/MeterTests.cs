@@ -244,7 +244,7 @@ public class MeterTests {
                 _app.Messages.WaitFor(Resources.upload_guide_tip_loginFrist);
                 Views.LoginView view = null;
                 AppFixture.WaitUntil(() => (view = _app.OpenView<Views.LoginView>()) != null, "sign-in view");
-                _app.Ui(() => view.FindForm().Close());
+                _app.Close(view);
                 await Task.Delay(500);
                 Assert.DoesNotContain(StringId.UploadSuccess, _app.Messages.Messages);
                 Assert.Empty(await ServerManager.Instance.GetRecords(new RequestRecords {
