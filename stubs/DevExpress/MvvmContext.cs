@@ -100,8 +100,16 @@ namespace DevExpress.Utils.MVVM
         public void SetBinding<TControl, TValue>(TControl control, Expression<Func<TControl, object>> controlProperty,
             Expression<Func<TViewModel, TValue>> property) where TControl : Control
         {
-            control.DataBindings.Add(MemberName(controlProperty.Body), ViewModel, MemberName(property.Body), true,
+            string name = MemberName(property.Body);
+            Binding binding = control.DataBindings.Add(MemberName(controlProperty.Body), ViewModel, name, true,
                 DataSourceUpdateMode.OnPropertyChanged);
+            // Mono's bindings do not follow INotifyPropertyChanged, so a change is read in here.
+            ((INotifyPropertyChanged)ViewModel).PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName != name) return;
+                if (control.InvokeRequired) control.BeginInvoke(new Action(binding.ReadValue));
+                else binding.ReadValue();
+            };
         }
 
         private static string MemberName(Expression body)
