@@ -25,7 +25,6 @@ namespace DevExpress.XtraBars.Navigation
         public AccordionElementImageOptions ImageOptions { get; } = new AccordionElementImageOptions();
         public string Name { get; set; }
         public object Tag { get; set; }
-        public string Text { get; set; }
         public ElementStyle Style { get; set; }
         public SuperToolTip SuperTip { get; set; }
     }
@@ -53,8 +52,6 @@ namespace DevExpress.XtraBars.Navigation
 
         public List<AccordionControlElement> Elements { get; } = new List<AccordionControlElement>();
 
-        public AccordionControlElement SelectedElement { get; private set; }
-
         public event EventHandler<ElementClickEventArgs> ElementClick;
 
         public void AddElements(IEnumerable<AccordionControlElement> elements)
@@ -63,7 +60,7 @@ namespace DevExpress.XtraBars.Navigation
             {
                 Elements.Add(element);
                 string tip = element.SuperTip?.Items.FirstOrDefault()?.Text;
-                var button = new Button { Name = element.Name, Text = element.Text ?? tip, Height = element.Height, Width = Width - 8 };
+                var button = new Button { Name = element.Name, Text = tip, Height = element.Height, Width = Width - 8 };
                 _toolTip.SetToolTip(button, tip);
                 button.Click += (sender, e) => SelectElement(element);
                 Controls.Add(button);
@@ -72,7 +69,6 @@ namespace DevExpress.XtraBars.Navigation
 
         public void SelectElement(AccordionControlElement element)
         {
-            SelectedElement = element;
             ElementClick?.Invoke(this, new ElementClickEventArgs(element));
         }
     }
@@ -108,11 +104,6 @@ namespace DevExpress.XtraEditors.DXErrorProvider
         public void SetValidationRule(Control control, ValidationRule rule)
         {
             _rules[control] = rule;
-        }
-
-        public IList<Control> GetInvalidControls()
-        {
-            return _rules.Keys.Where(control => _errorProvider.GetError(control).Length > 0).ToList();
         }
 
         public bool Validate()

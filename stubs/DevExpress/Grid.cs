@@ -37,20 +37,10 @@ namespace DevExpress.XtraGrid.Views.Grid
     {
         public GridControl GridControl { get; internal set; }
 
-        public int RowCount
-        {
-            get { return GridControl.Rows.Count; }
-        }
-
         /// <summary>Adds a visible column showing the data field under the caption.</summary>
         public void AddVisibleColumn(string fieldName, string caption)
         {
             GridControl.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = fieldName, HeaderText = caption, Name = fieldName });
-        }
-
-        public string GetRowCellDisplayText(int rowHandle, string fieldName)
-        {
-            return GridControl.Rows[rowHandle].Cells[fieldName].FormattedValue?.ToString() ?? "";
         }
 
         public void BestFitColumns()

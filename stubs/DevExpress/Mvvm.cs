@@ -42,7 +42,7 @@ namespace DevExpress.Mvvm
         }
     }
 
-    public enum ServiceSearchMode { PreferLocal, LocalOnly, PreferParents }
+    public enum ServiceSearchMode { PreferLocal }
 
     public class ServiceContainer
     {
@@ -92,15 +92,7 @@ namespace DevExpress.Mvvm
         /// <summary>The latest service of the type under the key (with no key, an unkeyed one first).</summary>
         public object GetService(Type type, string key, ServiceSearchMode searchMode)
         {
-            if (searchMode == ServiceSearchMode.LocalOnly || _parent == null)
-            {
-                return Find(type, key);
-            }
-            if (searchMode == ServiceSearchMode.PreferParents)
-            {
-                return _parent.GetService(type, key, ServiceSearchMode.PreferLocal) ?? Find(type, key);
-            }
-            return Find(type, key) ?? _parent.GetService(type, key, ServiceSearchMode.PreferLocal);
+            return Find(type, key) ?? _parent?.GetService(type, key, searchMode);
         }
 
         private object Find(Type type, string key)
@@ -135,9 +127,7 @@ namespace DevExpress.Mvvm
 
     public interface IDocument
     {
-        object Content { get; }
         void Show();
-        void Close(bool force = true);
     }
 
     public interface IDocumentOwner

@@ -16,15 +16,6 @@ namespace DevExpress.Utils.MVVM
         private Control _containerControl;
         private object _viewModel;
 
-        public MVVMContext()
-        {
-        }
-
-        public MVVMContext(IContainer container)
-        {
-            container?.Add(this);
-        }
-
         /// <summary>The view this context serves; a document service finds the context through it.</summary>
         public Control ContainerControl
         {

@@ -83,11 +83,6 @@ namespace DevExpress.Utils.MVVM.Services
 
         public object Content { get; }
 
-        public Form Form
-        {
-            get { return _form; }
-        }
-
         /// <summary>Modal: returns once the flyout is closed.</summary>
         public void Show()
         {

@@ -20,10 +20,7 @@ namespace DevExpress.Xpo
 
         public XPObject(Session session)
         {
-            Session = session;
         }
-
-        public Session Session { get; }
 
         protected bool SetPropertyValue<T>(string propertyName, ref T propertyValueHolder, T newValue)
         {

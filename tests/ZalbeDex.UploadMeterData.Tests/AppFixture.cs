@@ -21,6 +21,17 @@ namespace ZalbeDex.UploadMeterData.Tests;
 public class AppCollection : ICollectionFixture<AppFixture> {
 }
 
+/// <summary>Base of the tests on the running program: each starts with no recorded message and answers OK.</summary>
+public abstract class AppTests {
+    protected readonly AppFixture _app;
+
+    protected AppTests(AppFixture app) {
+        _app = app;
+        _app.Messages.Clear();
+        _app.Messages.Answer = MessageResult.OK;
+    }
+}
+
 /// <summary>
 /// Starts the program as Main does (config and server set up, services registered, the main window
 /// on an STA thread with its message loop), beside the cloud stand-in, with a recording message box;

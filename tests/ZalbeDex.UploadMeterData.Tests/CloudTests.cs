@@ -19,13 +19,8 @@ namespace ZalbeDex.UploadMeterData.Tests;
 
 /// <summary>Sign-in, server data and upload against the cloud stand-in, through the program's own services.</summary>
 [Collection("App")]
-public class CloudTests {
-    private readonly AppFixture _app;
-
-    public CloudTests(AppFixture app) {
-        _app = app;
-        _app.Messages.Clear();
-        _app.Messages.Answer = MessageResult.OK;
+public class CloudTests : AppTests {
+    public CloudTests(AppFixture app) : base(app) {
     }
 
     private IServerDataService DataService => ServiceContainer.Default.GetService<IServerDataService>();

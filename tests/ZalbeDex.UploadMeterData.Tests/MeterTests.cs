@@ -19,17 +19,12 @@ namespace ZalbeDex.UploadMeterData.Tests;
 
 /// <summary>Connect, download, unit, export and upload with a simulated meter, driven as the upload module's buttons drive them.</summary>
 [Collection("App")]
-public class MeterTests {
+public class MeterTests : AppTests {
     private static readonly string[] GkRecords = {
         "2024-03-15 07:30 120 0 0", "2024-03-15 08:00 15 0 4096", "2024-03-15 09:00 700 0 0",
         "2024-03-15 10:00 5 0 0", "2024-03-15 11:00 100 8 0", "2024-03-15 12:00 90 0 4096"
     };
-    private readonly AppFixture _app;
-
-    public MeterTests(AppFixture app) {
-        _app = app;
-        _app.Messages.Clear();
-        _app.Messages.Answer = MessageResult.OK;
+    public MeterTests(AppFixture app) : base(app) {
     }
 
     private UploadMeterList Module(string code) {

@@ -7,13 +7,8 @@ using ZalbeDex.UploadMeterData.Views.Modules;
 namespace ZalbeDex.UploadMeterData.Tests;
 
 [Collection("App")]
-public class StartTests {
-    private readonly AppFixture _app;
-
-    public StartTests(AppFixture app) {
-        _app = app;
-        _app.Messages.Clear();
-        _app.Messages.Answer = MessageResult.OK;
+public class StartTests : AppTests {
+    public StartTests(AppFixture app) : base(app) {
     }
 
     [Fact]
