@@ -25,7 +25,7 @@ stop
 mkdir -p "$DIR" "$BUILD"
 
 [ -f "$BUILD/ptyshim.so" ] || gcc -shared -fPIC -o "$BUILD/ptyshim.so" "$HERE/ptyshim.c" -ldl
-dotnet build "$HERE/MeterSimulator.csproj" -nologo -v q -o "$BUILD/sim" >"$DIR/build.log" 2>&1 ||
+dotnet build "$HERE/MeterSimulator.csproj" -nologo -v q >"$DIR/build.log" 2>&1 ||
     { cat "$DIR/build.log" >&2; exit 1; }
 
 rm -f "$DIR/ttyMeter" "$DIR/ttySim"
@@ -38,7 +38,7 @@ KEY="$REG/LocalMachine/hardware/devicemap/serialcomm"
 mkdir -p "$KEY"
 printf '<values>\n<value name="\\Device\\Silabser0"\ntype="string">%s</value>\n</values>\n' "$DIR/ttyMeter" >"$KEY/values.xml"
 
-dotnet "$BUILD/sim/MeterSimulator.dll" "$DIR/ttySim" "$METER" "$@" </dev/null >"$DIR/simulator.log" 2>&1 &
+dotnet "$HERE/bin/Debug/net10.0/MeterSimulator.dll" "$DIR/ttySim" "$METER" "$@" </dev/null >"$DIR/simulator.log" 2>&1 &
 echo $! >>"$DIR/pids"
 for _ in $(seq 100); do grep -q "MeterSimulator ready" "$DIR/simulator.log" && break; sleep 0.1; done
 grep -q "MeterSimulator ready" "$DIR/simulator.log" || { cat "$DIR/simulator.log" >&2; stop; exit 1; }

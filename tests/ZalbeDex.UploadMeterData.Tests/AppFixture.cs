@@ -44,9 +44,7 @@ public class AppFixture : IDisposable {
     public AppFixture() {
         int port = FreePort();
         CloudUrl = "http://127.0.0.1:" + port;
-        _cloud = StartProcess("dotnet", Path.Combine(RepoRoot, "stubs", "CloudServer", "bin", "Debug", "net10.0", "CloudServer.dll"),
-            port.ToString(), WriteCloudData());
-        WaitForLine(_cloud, "listening");
+        _cloud = StartCloud(port, WriteCloudData());
         WriteConfig(CloudUrl);
         SerialHost.MonoSerialEvents.Apply();
         InvoiceHelper.RescheduleAppointments().Wait();
@@ -134,6 +132,14 @@ public class AppFixture : IDisposable {
         string path = Path.Combine(Path.GetTempPath(), "cloud-" + Guid.NewGuid().ToString("N") + ".json");
         File.WriteAllText(path, data.ToString());
         return path;
+    }
+
+    /// <summary>The cloud stand-in on 127.0.0.1:port with that data file, once it listens.</summary>
+    public static Process StartCloud(int port, string dataFile) {
+        Process cloud = StartProcess("dotnet", Path.Combine(RepoRoot, "stubs", "CloudServer", "bin", "Debug", "net10.0", "CloudServer.dll"),
+            port.ToString(), dataFile);
+        WaitForLine(cloud, "listening");
+        return cloud;
     }
 
     public static Process StartProcess(string file, params string[] args) {

@@ -72,7 +72,7 @@ public class CloudTests : AppTests {
 
     [Fact]
     public async Task UploadedRecordsComeBackFromTheServer() {
-        await ServiceContainer.Default.GetService<ILoginService>().Login("bob@example.com", "bob-pass");
+        await _app.LoginService.Login("bob@example.com", "bob-pass");
         var records = new List<IGluTestResultModel> {
             new GluTestResultModel { TestTime = "2024-03-15 08:30", Result = "120" },
             new GluTestResultModel { TestTime = "2024-03-15 09:00", Result = "135" },
@@ -97,7 +97,7 @@ public class CloudTests : AppTests {
 
     [Fact]
     public async Task PropertiesComeFromTheDataFile() {
-        await ServiceContainer.Default.GetService<ILoginService>().Login("bob@example.com", "bob-pass");
+        await _app.LoginService.Login("bob@example.com", "bob-pass");
         Assert.Equal(new[] { "mmol/L", "mg/dL" }, (await ServerManager.Instance.GetUnitProperties()).Select(unit => unit.name));
         Assert.Equal(new[] { "After breakfast", "Any time" }, (await ServerManager.Instance.GetUserBgmProperties(301, true)).Select(period => period.concept.name));
         Assert.Equal("mg/dL", (await ServerManager.Instance.GetUserUnitProperties(301)).Single().unit.name);
@@ -107,7 +107,7 @@ public class CloudTests : AppTests {
     public async Task ExpiredTokenAsksForSignInAgain() {
         bool expired = false;
         using (ServerManager.Instance.TokenExpired.Subscribe(value => expired = value)) {
-            await ServiceContainer.Default.GetService<ILoginService>().Login("short@example.com", "alice-pass");
+            await _app.LoginService.Login("short@example.com", "alice-pass");
             await Task.Delay(1700);
             await Assert.ThrowsAnyAsync<Exception>(() => ServerManager.Instance.GetUnitProperties());
             Assert.True(expired);
@@ -118,12 +118,10 @@ public class CloudTests : AppTests {
 
     [Fact]
     public async Task UnknownTokenIsRefused() {
-        await ServiceContainer.Default.GetService<ILoginService>().Login("bob@example.com", "bob-pass");
+        await _app.LoginService.Login("bob@example.com", "bob-pass");
         int port = AppFixture.FreePort();
-        var other = AppFixture.StartProcess("dotnet", System.IO.Path.Combine(AppFixture.RepoRoot, "stubs", "CloudServer", "bin", "Debug", "net10.0", "CloudServer.dll"),
-            port.ToString(), System.IO.Path.Combine(AppFixture.RepoRoot, "stubs", "CloudServer", "data.json"));
+        var other = AppFixture.StartCloud(port, System.IO.Path.Combine(AppFixture.RepoRoot, "stubs", "CloudServer", "data.json"));
         try {
-            AppFixture.WaitForLine(other, "listening");
             AppFixture.WriteConfig("http://127.0.0.1:" + port);
             ServerManager.Instance.Initialize();
             bool expired = false;

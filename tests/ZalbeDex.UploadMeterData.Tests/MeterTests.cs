@@ -39,10 +39,14 @@ public class MeterTests : AppTests {
         AppFixture.WaitUntil(() => module.ViewModel.StepIndex == step, "step " + step + "; shown: " + string.Join(" | ", _app.Messages.Messages));
     }
 
-    private UploadMeterList Downloaded(MeterRig meter, string code) {
-        UploadMeterList module = Module(code);
+    /// <summary>Connects the meter and clicks Download.</summary>
+    private void StartDownload(UploadMeterList module) {
         Next(module, (int)DownLoadStep.StepDeviceConnected);
         _app.Ui(() => module.ViewModel.OnDownload());
+    }
+
+    private UploadMeterList Downloaded(UploadMeterList module) {
+        StartDownload(module);
         AppFixture.WaitUntil(() => module.ViewModel.StepIndex == (int)DownLoadStep.StepDataDownloadSucceeded, "download");
         return module;
     }
@@ -101,9 +105,7 @@ public class MeterTests : AppTests {
             UploadMeterList module = Module("GK");
             var captions = new List<string>();
             module.ViewModel.WaitLoadingViewModel.PropertyChanged += (sender, e) => captions.Add(module.ViewModel.WaitLoadingViewModel.Caption);
-            Next(module, (int)DownLoadStep.StepDeviceConnected);
-            _app.Ui(() => module.ViewModel.OnDownload());
-            AppFixture.WaitUntil(() => module.ViewModel.StepIndex == (int)DownLoadStep.StepDataDownloadSucceeded, "download");
+            Downloaded(module);
 
             Assert.Equal(new[] {
                 "1;120;2024-03-15 07:30;" + Period("07:30") + ";mg/dL;GLU:;",
@@ -121,7 +123,7 @@ public class MeterTests : AppTests {
     [Fact]
     public void GuMeterGivesUricAcid() {
         using (var meter = new MeterRig("On Call GU Dual", "D", new[] { "2024-03-15 07:30 400 0 4096" })) {
-            UploadMeterList module = Downloaded(meter, "GU");
+            UploadMeterList module = Downloaded(Module("GU"));
             Assert.Equal("1;400;2024-03-15 07:30;" + Period("07:30") + ";μmol/L;UA:;", Rows(module).Single());
         }
     }
@@ -130,8 +132,7 @@ public class MeterTests : AppTests {
     public void MeterWithoutRecordsTellsNoData() {
         using (new MeterRig("On Call Sure", "D", new string[0])) {
             UploadMeterList module = Module("Sure");
-            Next(module, (int)DownLoadStep.StepDeviceConnected);
-            _app.Ui(() => module.ViewModel.OnDownload());
+            StartDownload(module);
             _app.Messages.WaitFor(StringId.NoData);
             Assert.Equal((int)DownLoadStep.StepDeviceConnected, module.ViewModel.StepIndex);
         }
@@ -141,8 +142,7 @@ public class MeterTests : AppTests {
     public void WrongChecksumIsAnErrorAndClosesTheWaitView() {
         using (new MeterRig("On Call Sure", "D", new[] { "2024-03-15 07:30 120 0" }, "--bad-crc")) {
             UploadMeterList module = Module("Sure");
-            Next(module, (int)DownLoadStep.StepDeviceConnected);
-            _app.Ui(() => module.ViewModel.OnDownload());
+            StartDownload(module);
             _app.Messages.WaitFor(StringId.CrcError);
             AppFixture.WaitUntil(() => !module.ViewModel.ShowWait && _app.OpenView<Views.WaitView>() == null, "wait view closed");
             Assert.Empty(Rows(module));
@@ -152,7 +152,7 @@ public class MeterTests : AppTests {
     [Fact]
     public void MmolShowsGlucoseDividedBy18() {
         using (var meter = new MeterRig("On Call GK Dual", "D", GkRecords)) {
-            UploadMeterList module = Downloaded(meter, "GK");
+            UploadMeterList module = Downloaded(Module("GK"));
             _app.Ui(() => module.GlucoseUnitEdit.SelectedItem = StringId.MmolL);
             Assert.Equal(new[] { "6.7;mmol/L", "1.5;mmol/L", "HI;mmol/L", "LO;mmol/L", "5.6;mmol/L", "HI;mmol/L" },
                 _app.Ui(() => module.ViewModel.GridControlDataSource.Select(r => r.Value + ";" + r.Unit).ToList()));
@@ -177,7 +177,7 @@ public class MeterTests : AppTests {
     [Fact]
     public void ExportWritesTheGridRowsUnlessCancelled() {
         using (var meter = new MeterRig("On Call Sure", "D", new[] { "2024-03-15 07:30 120 0", "2024-03-15 09:00 650 8" })) {
-            UploadMeterList module = Downloaded(meter, "Sure");
+            UploadMeterList module = Downloaded(Module("Sure"));
             string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "export-" + Guid.NewGuid().ToString("N") + ".xlsx");
             // The save dialog is modal, so the export is posted as the Export button posts it.
             _app.MainWindow.BeginInvoke(new Action(() => module.ViewModel.OnExportDatas(module.GridView)));
@@ -197,14 +197,14 @@ public class MeterTests : AppTests {
 
     [Fact]
     public async Task UploadSendsOnlyQualifyingRecordsInBatches() {
-        await ServiceContainer.Default.GetService<ILoginService>().Login("bob@example.com", "bob-pass");
+        await _app.LoginService.Login("bob@example.com", "bob-pass");
         int batch = AppConfig.Instance.Config.ServerConfig.BatchUploadCount;
         AppConfig.Instance.Config.ServerConfig.BatchUploadCount = 2;
         try {
             using (var meter = new MeterRig("On Call Sure", "D", new[] {
                 "2025-02-10 07:30 120 0", "2025-02-10 08:00 130 8", "2025-02-10 09:00 700 0",
                 "2025-02-10 10:00 5 0", "2025-02-10 11:00 140 0", "2025-02-10 23:00 150 0" })) {
-                UploadMeterList module = Downloaded(meter, "Sure");
+                UploadMeterList module = Downloaded(Module("Sure"));
                 Next(module, (int)DownLoadStep.StepQualifiedData);
                 _app.Ui(() => module.ViewModel.OnUpload());
                 _app.Messages.WaitFor(StringId.UploadSuccess);
@@ -225,14 +225,14 @@ public class MeterTests : AppTests {
 
     [Fact]
     public async Task UploadWithoutSignInAsksForItAndSendsNothing() {
-        var loginService = (LoginService)ServiceContainer.Default.GetService<ILoginService>();
+        var loginService = (LoginService)_app.LoginService;
         await loginService.Login("bob@example.com", "bob-pass");
         FieldInfo signedIn = typeof(LoginService).GetField("_responseLogin", BindingFlags.Instance | BindingFlags.NonPublic);
         object response = signedIn.GetValue(loginService);
         signedIn.SetValue(loginService, null);
         try {
             using (var meter = new MeterRig("On Call Sure", "D", new[] { "2025-02-11 07:30 120 0" })) {
-                UploadMeterList module = Downloaded(meter, "Sure");
+                UploadMeterList module = Downloaded(Module("Sure"));
                 Next(module, (int)DownLoadStep.StepQualifiedData);
                 // The sign-in view it opens is modal, so the click is posted rather than waited for.
                 _app.MainWindow.BeginInvoke(new Action(() => module.ViewModel.OnUpload()));

@@ -90,12 +90,6 @@ public class UploadMeterList : TutorialControlBase<ModuleStepProgressBarViewMode
 
         fluentAPI.SetTrigger(x => x.StepIndex, ShowStep);
         fluentAPI.SetTrigger(x => x.ImageIndex, ShowGuideImage);
-        fluentAPI.SetTrigger(x => x.EnableBack, enable => BackButton.Enabled = enable);
-        fluentAPI.SetTrigger(x => x.EnableNext, enable => NextButton.Enabled = enable);
-        fluentAPI.SetTrigger(x => x.EnableDownload, enable => DownloadButton.Enabled = enable);
-        fluentAPI.SetTrigger(x => x.EnableUpload, enable => UploadButton.Enabled = enable);
-        fluentAPI.SetTrigger(x => x.EnableExportDatas, enable => ExportButton.Enabled = enable);
-        fluentAPI.SetTrigger(x => x.ExpandDatasArea, expand => _datasArea.Visible = expand);
         ShowStep(viewModel.StepIndex);
         ShowGuideImage(viewModel.ImageIndex);
         viewModel.SetupAutoSwitchImage();
