@@ -183,7 +183,7 @@ namespace ZalbeDex.UploadMeterData.Controller
 
             // The view starts once, on the first read that carries data; later reads only raise
             // the count.
-            if (this.receiveSemaphore == 1)
+            if (bytesToRead > 0 && this.receiveSemaphore == 1)
             {
                 this.transferringView.Start();
             }
@@ -205,10 +205,14 @@ namespace ZalbeDex.UploadMeterData.Controller
              
             List<byte> lstReceiveBytes = cache.Take(bytesToRead).ToList();
             // A chunk with a frame start begins a new header, and earlier header bytes are
-            // dropped.
+            // dropped; chunks after it are collected until a separator closes the header.
             if (lstReceiveBytes.Contains(ProtocolBase.Strear))
             {
                 _countList.Clear();
+                _countList.AddRange(lstReceiveBytes);
+            }
+            else if (_countList.Count > 0 && !lstReceiveBytes.Contains(ProtocolBase.Splite))
+            {
                 _countList.AddRange(lstReceiveBytes);
             }
 

@@ -89,9 +89,8 @@ namespace ZalbeDex.UploadMeterData.Data
         {
             get
             {
-                // Config.ServerConfig itself is not checked and throws if the JSON has no
-                // ServerConfig section.
-                if (Config == null || Config.ServerConfig.BatchUploadCount == 0)
+                // A missing ServerConfig section also falls back to the default.
+                if (Config == null || Config.ServerConfig == null || Config.ServerConfig.BatchUploadCount == 0)
                 {
                     return ServerConstant.BatchUploadCount;
                 }

@@ -136,8 +136,8 @@ namespace ZalbeDex.UploadMeterData.Protocol
         {
             List<IGluTestResultModel> gluTestResultModels = new List<IGluTestResultModel>();
             List<byte[]> subframs = SplitFrame(datafram);
-            // Entry 0 is the part before the first 0x1E separator and is skipped. Only parts that
-            // end in 0x1E are produced, so bytes after the last separator are not parsed.
+            // Entry 0 is the part before the first 0x1E separator and is skipped; bytes after the
+            // last separator make the final part.
             for (int i = 1; i < subframs.Count; i++)
             {
                 gluTestResultModels.Add(ResolveOnePackageByte(subframs[i]));
@@ -176,8 +176,8 @@ namespace ZalbeDex.UploadMeterData.Protocol
                 }
                 else
                 {
-                    // i never equals dataframe.Length inside this loop.
-                    if (i == dataframe.Length)
+                    // The last byte ends the final part when no separator follows it.
+                    if (i == dataframe.Length - 1)
                     {
                         byte[] subframe = null;
                         buffer.TryDequeue(buffer.Count, ref subframe);

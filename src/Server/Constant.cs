@@ -30,7 +30,7 @@ namespace ZalbeDex.UploadMeterData.Server {
         /// <summary>
         /// 生产地址
         /// </summary>
-        public static readonly string ProductUrlAbroad = "http://api.example";
+        public static readonly string ProductUrlAbroad = "https://api.example";
 
         /// <summary>
         /// 提供后台网络访问的Url

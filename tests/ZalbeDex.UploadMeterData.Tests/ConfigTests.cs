@@ -64,6 +64,7 @@ namespace ZalbeDex.UploadMeterData.Tests
                 "Extra D 9 601 0 0", "Sure D 9 601 0 0", "Plus A 20 600 0 0", "PlusII A 20 600 0 0", "PlusCF A 20 600 0 0",
                 "Vivid D 9 601 0 0", "Sharp D 9 601 0 0", "GK D 9 601 0 81", "GU D 9 601 177 1191",
             }, config.SuppertMeters.Select(Describe));
+            Assert.All(new[] { config.ServerConfig.AuthUrl, config.ServerConfig.DataUrl }, url => Assert.StartsWith("https://", url));
             Assert.Equal((ServerConstant.NetAccessTimeout, ServerConstant.AuthUrl, ServerConstant.DataUrl, ServerConstant.BatchUploadCount),
                 (config.ServerConfig.NetAccessTimeout, config.ServerConfig.AuthUrl, config.ServerConfig.DataUrl, config.ServerConfig.BatchUploadCount));
             Assert.Equal((OnCallMeterAction.ResponseTimeout, OnCallMeterAction.MaxResponseTimeout, OnCallMeterAction.ActionDelay),

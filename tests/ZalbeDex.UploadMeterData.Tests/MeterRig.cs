@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Ports;
 using System.Linq;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
@@ -18,9 +19,21 @@ public sealed class MeterRig : IDisposable {
     private readonly Process _socat;
     private readonly Process _meter;
 
-    /// <summary>records: "yyyy-MM-dd HH:mm value mark [flags]" each.</summary>
-    public MeterRig(string name, string family, string[] records, params string[] options) {
+    /// <summary>The pty pair alone, its meter end entered in the registry; the test answers on SimPort.</summary>
+    public MeterRig() {
         Directory.CreateDirectory(_dir);
+        _socat = Process.Start(new ProcessStartInfo("socat",
+            $"pty,raw,echo=0,link={_dir}/ttyMeter pty,raw,echo=0,link={_dir}/ttySim") {
+            UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
+        });
+        AppFixture.WaitUntil(() => File.Exists(MeterPort) && File.Exists(SimPort), "pty pair");
+        using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SerialComm)) {
+            key.SetValue(PortValue, MeterPort);
+        }
+    }
+
+    /// <summary>records: "yyyy-MM-dd HH:mm value mark [flags]" each.</summary>
+    public MeterRig(string name, string family, string[] records, params string[] options) : this() {
         var meter = new JObject {
             ["name"] = name, ["sn"] = "SIM" + DateTime.Now.Ticks % 100000000L, ["family"] = family,
             ["records"] = new JArray(records.Select(record => record.Split(' ')).Select(fields => new JObject {
@@ -30,21 +43,29 @@ public sealed class MeterRig : IDisposable {
         };
         Sn = (string)meter["sn"];
         File.WriteAllText(Path.Combine(_dir, "meter.json"), meter.ToString());
-        _socat = Process.Start(new ProcessStartInfo("socat",
-            $"pty,raw,echo=0,link={_dir}/ttyMeter pty,raw,echo=0,link={_dir}/ttySim") {
-            UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
-        });
-        AppFixture.WaitUntil(() => File.Exists(Path.Combine(_dir, "ttyMeter")) && File.Exists(Path.Combine(_dir, "ttySim")), "pty pair");
         _meter = AppFixture.StartProcess("dotnet", new[] {
             Path.Combine(AppFixture.RepoRoot, "stubs", "MeterSimulator", "bin", "Debug", "net10.0", "MeterSimulator.dll"),
-            Path.Combine(_dir, "ttySim"), Path.Combine(_dir, "meter.json") }.Concat(options).ToArray());
+            SimPort, Path.Combine(_dir, "meter.json") }.Concat(options).ToArray());
         AppFixture.WaitForLine(_meter, "ready");
-        using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SerialComm)) {
-            key.SetValue(PortValue, Path.Combine(_dir, "ttyMeter"));
-        }
     }
 
     public string Sn { get; }
+    public string MeterPort => Path.Combine(_dir, "ttyMeter");
+    public string SimPort => Path.Combine(_dir, "ttySim");
+
+    /// <summary>The meter end of the pair, opened as a serial port for a test to answer on.</summary>
+    public SerialPort OpenSim() {
+        var port = new SerialPort(SimPort) { ReadTimeout = 10000 };
+        port.Open();
+        return port;
+    }
+
+    /// <summary>Pulls the meter out: the pair is gone, its registry entry stays.</summary>
+    public void Unplug() {
+        foreach (Process process in new[] { _meter, _socat }) {
+            if (process != null && !process.HasExited) process.Kill();
+        }
+    }
 
     public static void RemovePort() {
         using (RegistryKey key = Registry.LocalMachine.OpenSubKey(SerialComm, true)) {
@@ -54,8 +75,6 @@ public sealed class MeterRig : IDisposable {
 
     public void Dispose() {
         RemovePort();
-        foreach (Process process in new[] { _meter, _socat }) {
-            if (!process.HasExited) process.Kill();
-        }
+        Unplug();
     }
 }

@@ -1,17 +1,25 @@
 using System;
 using System.Collections.Generic;
+using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using DevExpress.Mvvm;
 using Xunit;
+using ZalbeDex.UploadMeterData.Brokers;
+using ZalbeDex.UploadMeterData.Channel;
+using ZalbeDex.UploadMeterData.Controller;
 using ZalbeDex.UploadMeterData.Data;
 using ZalbeDex.UploadMeterData.Device.Channel;
+using ZalbeDex.UploadMeterData.Device.Model;
+using ZalbeDex.UploadMeterData.Device.Protocol.Impl;
 using ZalbeDex.UploadMeterData.Model;
 using ZalbeDex.UploadMeterData.Properties;
 using ZalbeDex.UploadMeterData.Server;
 using ZalbeDex.UploadMeterData.Server.Model;
 using ZalbeDex.UploadMeterData.Services;
+using ZalbeDex.UploadMeterData.View;
 using ZalbeDex.UploadMeterData.ViewModels.Mudule;
 using ZalbeDex.UploadMeterData.Views.Modules;
 
@@ -96,6 +104,74 @@ public class MeterTests : AppTests {
             AppFixture.WaitUntil(() => !module.ViewModel.ShowWait && _app.OpenView<Views.WaitView>() == null, "wait view closed");
             Assert.Equal(0, module.ViewModel.StepIndex);
             Assert.True(module.ViewModel.EnableNext);
+        }
+    }
+
+    private static MeterInformation Sure => AppConfig.Instance.Config.SuppertMeters.Single(meter => meter.Code == "Sure");
+
+    [Fact]
+    public async Task CheckAfterTheMeterIsGoneIsAConnectError() {
+        var action = new OnCallMeterAction();
+        using (var meter = new MeterRig("On Call Sure", "D", new string[0])) {
+            Assert.Equal(CheckResult.OK, await action.CheckOnCallMeter(Sure));
+            meter.Unplug();
+            Assert.Equal(CheckResult.ErrorConnect, await action.CheckOnCallMeter(Sure));
+        }
+    }
+
+    [Fact]
+    public async Task CheckTimingOutOnAPartReplyStopsDecoding() {
+        using (var rig = new MeterRig())
+        using (SerialPort meter = rig.OpenSim()) {
+            Task<CheckResult> check = new OnCallMeterAction().CheckOnCallMeter(Sure);
+            while (meter.ReadByte() != 0x0D) {
+            }
+            meter.Write("&DB 12"); // the start of the SN reply, without its end
+            Assert.Equal(CheckResult.ErrorSn, await check);
+            TimeSpan busy = System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime;
+            await Task.Delay(1000);
+            Assert.True(System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime - busy < TimeSpan.FromMilliseconds(500), "a decode pass goes on");
+        }
+    }
+
+    [Fact]
+    public void TransferReadsAHeaderSplitOverPausedReadsAndStartsOnce() {
+        var view = new CountingTransferringView();
+        var totals = new List<int>();
+        List<IGluTestResultModel> records = null;
+        Exception error = null;
+        var events = new TransferringEvent();
+        events.TransferringProcessHandler += (sender, e) => totals.Add(((Process<IGluTestResultModel>)e.NewObject).Total);
+        events.TransferringCompletedEventHandler += (sender, e) => records = (List<IGluTestResultModel>)e.NewObject;
+        events.TransferringErrorEventHandler += (sender, e) => error = e.GetException();
+        using (var rig = new MeterRig())
+        using (SerialPort meter = rig.OpenSim()) {
+            var logger = log4net.LogManager.GetLogger(typeof(MeterTests));
+            var transfer = new TransferringController(new SerialPortChannel(rig.MeterPort, logger), new FormGluModelView(), view, logger) {
+                TransferringEventHandler = events
+            };
+            transfer.SetProtocol(new ProtocolSure());
+            transfer.Start();
+            byte[] frame = ProtocolTests.Frame('D', "0315241430 120 0 0 0", "0316240805 130 0 0 0");
+            // "&DZ", " 2" and the rest, each read alone while the meter pauses.
+            foreach (var (offset, count) in new[] { (0, 3), (3, 2), (5, frame.Length - 5) }) {
+                meter.Write(frame, offset, count);
+                Thread.Sleep(300);
+            }
+            AppFixture.WaitUntil(() => records != null || error != null, "transfer end");
+            Assert.Null(error);
+            Assert.Equal(new[] { "120", "130" }, records.Select(record => record.Result));
+            Assert.Equal(new[] { 2 }, totals.Distinct());
+            Assert.Equal(1, view.Starts);
+        }
+    }
+
+    private class CountingTransferringView : ITransferringView {
+        public int Starts;
+        public void Start() => Starts++;
+        public void Transferring(int count) {
+        }
+        public void Finish(bool error) {
         }
     }
 

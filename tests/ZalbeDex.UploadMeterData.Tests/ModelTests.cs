@@ -5,8 +5,11 @@ using System.Linq;
 using DevExpress.Persistent.Base;
 using DevExpress.Xpo;
 using Xunit;
+using Newtonsoft.Json.Linq;
 using ZalbeDex.UploadMeterData.Model;
+using ZalbeDex.UploadMeterData.Server.Model;
 using ZalbeDex.UploadMeterData.Services;
+using ZalbeDex.UploadMeterData.Util.Convert;
 
 namespace ZalbeDex.UploadMeterData.Tests
 {
@@ -20,6 +23,15 @@ namespace ZalbeDex.UploadMeterData.Tests
             Assert.Equal(1001, service.GetTestPeriod(new TimeSpan(1, 30, 0)).concept.conceptId);
             Assert.Equal(1009, service.GetTestPeriod(new TimeSpan(3, 0, 0)).concept.conceptId);
             Assert.Equal(1009, service.GetTestPeriod(new TimeSpan(16, 0, 0)).concept.conceptId);
+        }
+
+        [Fact]
+        public void ObservationUuidTakesAnyMeterLength()
+        {
+            var uuids = new[] { "SIM1234", "SN123456789", "GK1234567890123" }.Select(meter => (string)JObject.Parse(JsonConvertUtil.ToJsonString(
+                new ObsDetailItem { meter = meter, obsDatetime = "2024-03-15T07:30:00.000Z" }))["uuid"]).ToList();
+            Assert.Equal(3, uuids.Distinct().Count());
+            Assert.EndsWith("-3918030f071e", uuids[1]);
         }
 
         [Fact]

@@ -50,6 +50,14 @@ namespace ZalbeDex.UploadMeterData.Tests
         }
 
         [Fact]
+        public void LastRecordWithoutSeparatorIsKept()
+        {
+            byte[] frame = Wrap(Encoding.ASCII.GetBytes("&DZ 2 \u001E0315241430 120 0 0 0\u001E0316240805 130 0 0 0"));
+            Assert.Equal(new[] { "120", "130" }, new ProtocolSure().ParseToModel(frame).Select(m => m.Result));
+            Assert.Equal(new[] { "2024-03-15 14:30", "2024-03-16 08:05" }, new GluMeterProtocol().ParseToModel(frame).Select(m => m.TestTime));
+        }
+
+        [Fact]
         public void RejectsBadChecksumAndOtherCommand()
         {
             byte[] bad = Frame('D', "0315241430 120 0 0 0");
@@ -101,7 +109,7 @@ namespace ZalbeDex.UploadMeterData.Tests
             }
         }
 
-        private static byte[] Frame(char protocol, params string[] records)
+        internal static byte[] Frame(char protocol, params string[] records)
         {
             var body = new List<byte>(Encoding.ASCII.GetBytes("&" + protocol + "Z " + records.Length + " ")) { 0x1E };
             foreach (string record in records)

@@ -1,4 +1,9 @@
+using log4net;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Repository.Hierarchy;
 using Xunit;
+using ZalbeDex.UploadMeterData.Data;
 using ZalbeDex.UploadMeterData.Util.Validation;
 
 namespace ZalbeDex.UploadMeterData.Tests
@@ -36,6 +41,28 @@ namespace ZalbeDex.UploadMeterData.Tests
             Assert.False(rule.Validate(null, "12"));
             Assert.Equal("three", rule.ErrorText);
             Assert.True(rule.Validate(null, "123"));
+        }
+
+        [Fact]
+        public void CheckedValueIsNotLogged()
+        {
+            if (AppConfig.Instance.Config == null) AppConfig.Instance.Initialize();
+            bool debug = AppConfig.Instance.Config.Debug;
+            var repository = (Hierarchy)LogManager.GetRepository(typeof(RegexValidation).Assembly);
+            var appender = new MemoryAppender();
+            AppConfig.Instance.Config.Debug = true;
+            BasicConfigurator.Configure(repository, appender);
+            try
+            {
+                Assert.True(new LengthRegexValidation(6, 20).Validate(null, "my-secret-pass"));
+                Assert.NotEmpty(appender.GetEvents());
+                Assert.DoesNotContain(appender.GetEvents(), e => e.RenderedMessage.Contains("my-secret-pass"));
+            }
+            finally
+            {
+                repository.Root.RemoveAppender(appender);
+                AppConfig.Instance.Config.Debug = debug;
+            }
         }
 
         [Fact]

@@ -242,12 +242,13 @@ namespace ZalbeDex.UploadMeterData.Device.Channel
         {
             if (_tcs != null)
             {
-                _tcs.SetCanceled();
+                _tcs.TrySetCanceled();
             }
         }
 
         private void CleanupResources()
         {
+            _loop = false;
             if (_serialPortChannel != null)
             {
                 _serialPortChannel.Channel.DataReceived -= CheckOnCallMeter_DataReceived;
@@ -258,6 +259,7 @@ namespace ZalbeDex.UploadMeterData.Device.Channel
             {
                 _cancellationTokenSource.Cancel();
                 _cancellationTokenSource.Dispose();
+                _cancellationTokenSource = null;
             }
         }
 
@@ -279,6 +281,7 @@ namespace ZalbeDex.UploadMeterData.Device.Channel
             _cache = new byte[Capacity];
             _queue.Reset();
             _serialPortChannel.Write(cmd, 0, cmd.Length);
+            _cancellationTokenSource?.Dispose();
             // The delay task and the token share one timeout, so the delay normally ends by being
             // cancelled; WhenAny still returns that task, and the result counts as a timeout.
             _cancellationTokenSource = new CancellationTokenSource(TimeSpan.FromSeconds(AppConfig.Instance.Config.TransmissionConfig.ResponseTimeout));
@@ -291,9 +294,8 @@ namespace ZalbeDex.UploadMeterData.Device.Channel
                 // would throw here and be caught by the caller.
                 return _tcs.Task.Result;
             }
-            // Throws InvalidOperationException if the decoder already set a result in the same
-            // moment.
-            _tcs.SetCanceled();
+            // A no-op if the decoder already set a result in the same moment.
+            _tcs.TrySetCanceled();
             return await Task.FromResult(false);
         }
 
@@ -380,8 +382,8 @@ namespace ZalbeDex.UploadMeterData.Device.Channel
                     },
                     (error) =>
                     {
-                        // SetCanceled throws if the task has already finished.
-                        _tcs.SetCanceled();
+                        // A no-op if the task has already finished.
+                        _tcs.TrySetCanceled();
                         _tcs.TrySetResult(false);
                     },
                     () => { });

@@ -226,7 +226,7 @@ namespace ZalbeDex.UploadMeterData.Device.Protocol
 
                     temp.Reset();
                 }
-                else if (i == dataframe.Length)
+                else if (i == dataframe.Length - 1)
                 {
                     byte[] bytes = null;
                     temp.TryDequeue(temp.Count, ref bytes);

@@ -27,9 +27,8 @@ public class AuthExceptionInterceptor : HeaderInterceptor
             // The body is parsed before the status check so its error_description can be read. A
             // body that is not JSON throws from here instead.
             var result = await ConvertJson(response);
-            // If the error body has no error_description, the indexer returns null and this line
-            // throws a NullReferenceException in its place.
-            if (response.StatusCode != HttpStatusCode.OK) throw new Exception(result["error_description"]!.ToString());
+            // An error body without error_description is reported by its status.
+            if (response.StatusCode != HttpStatusCode.OK) throw new Exception(result?["error_description"]?.ToString() ?? response.StatusCode.ToString());
             return response;
         }
         catch (Exception e)

@@ -24,7 +24,8 @@ public class ExceptionInterceptor : TokenInterceptor
         try
         {
             var response = await base.SendAsync(request, cancellationToken);
-            var result = await ConvertJson(response);
+            // Only the statuses read below need a JSON body.
+            var result = response.StatusCode == HttpStatusCode.OK || (int)response.StatusCode == Constant.ResponseCodeTokenExpired ? await ConvertJson(response) : null;
             if (response.StatusCode == HttpStatusCode.OK)
             {
                 // A 200 reply still fails unless its envelope code is 0. A missing or non-numeric

@@ -19,9 +19,10 @@ namespace ZalbeDex.UploadMeterData.Server.Model {
                 (byte)(dateTimeUtc.Hour),
                 (byte)(dateTimeUtc.Minute),
             };
-            byte[] allBytes = new byte[meterBytes.Length + dateTimeBytes.Length];
-            Buffer.BlockCopy(meterBytes, 0, allBytes, 0, meterBytes.Length);
-            Buffer.BlockCopy(dateTimeBytes, 0, allBytes, meterBytes.Length, dateTimeBytes.Length);
+            // A Guid takes 16 bytes: the meter's first 11 bytes, zero-padded, then the 5 time bytes.
+            byte[] allBytes = new byte[16];
+            Buffer.BlockCopy(meterBytes, 0, allBytes, 0, Math.Min(meterBytes.Length, 11));
+            Buffer.BlockCopy(dateTimeBytes, 0, allBytes, 11, dateTimeBytes.Length);
             return new Guid(allBytes).ToString();
         }
     }

@@ -29,7 +29,7 @@ namespace ZalbeDex.UploadMeterData.Util.File
 
         }
         public static string ShowSaveFileDialog(string filter, string fileName) {
-            SaveFileDialog dialog = new SaveFileDialog();
+            using SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = filter;
             dialog.FileName = fileName;
             if (dialog.ShowDialog() != DialogResult.OK) {

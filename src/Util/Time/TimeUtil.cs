@@ -19,7 +19,7 @@ namespace ZalbeDex.UploadMeterData.Util.Time
 
      
         public static string FormatUtcString(DateTime utcDateTime) {
-            return utcDateTime.ToString(FormatUtc, CultureInfo.CurrentCulture);
+            return utcDateTime.ToString(FormatUtc, CultureInfo.InvariantCulture);
         }
 
         public static string ConvertUtcString(DateTime currentCultureDateTime)

@@ -28,8 +28,8 @@ namespace ZalbeDex.UploadMeterData.Util.Validation
                 var validation = ValidationParam[i];
 
 
-                // The raw value, possibly a password, is written to the debug log.
-                LogUtil.Debug(_logger, stringValue, validation.Regex, Regex.IsMatch(stringValue, validation.Regex).ToString());
+                // Only the rule and its outcome are logged, not the value, which may be a password.
+                LogUtil.Debug(_logger, validation.Regex, Regex.IsMatch(stringValue, validation.Regex).ToString());
                 if (!Regex.IsMatch(stringValue, validation.Regex))
                 {
                     this.ErrorText = validation.ErrorText;

@@ -337,10 +337,10 @@ namespace ZalbeDex.UploadMeterData.ViewModels.Mudule
             // Qualifying records are sent in batches of BatchUploadCount, one request per batch.
             var splitRecords = DataUtil.SplitList(this._uploadRecords, AppConfig.Instance.BatchUploadCount);
 
-            // Current starts at 1 and is raised after each finished batch.
+            // Current starts at 0 and is raised after each finished batch.
             this._currentUploadProcess = new Device.Model.Process<object>()
             {
-                Current = 1,
+                Current = 0,
                 Total = splitRecords.Count
             };
 
@@ -390,6 +390,8 @@ namespace ZalbeDex.UploadMeterData.ViewModels.Mudule
                 }, () =>
                 {
                     this.CloseWaitLoading();
+                    // No batch means no qualifying record, and nothing else is shown.
+                    if (splitRecords.Count == 0) this.Tip = StringId.NoData;
                 });
         }
 
