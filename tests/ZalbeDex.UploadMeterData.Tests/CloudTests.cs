@@ -64,6 +64,7 @@ public class CloudTests : AppTests {
     [Fact]
     public void SignInFetchesTheUsersPeriods() {
         SignIn("alice@example.com", "alice-pass");
+        AppFixture.WaitUntil(() => _app.OpenView<Views.LoginView>() == null, "sign-in view closed");
         AppFixture.WaitUntil(() => DataService.GetTestPeriod(TimeSpan.FromHours(6)).concept.name == "Fasting", "the stand-in's periods");
         Assert.Equal("Any time", new GluTestResultModel { TestTime = "2024-03-15 15:00" }.Period);
         Assert.Equal("Night", new GluTestResultModel { TestTime = "2024-03-15 23:30" }.Period);
