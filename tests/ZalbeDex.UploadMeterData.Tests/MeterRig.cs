@@ -23,7 +23,7 @@ public sealed class MeterRig : IDisposable {
     public MeterRig() {
         Directory.CreateDirectory(_dir);
         _socat = Process.Start(new ProcessStartInfo("socat",
-            $"pty,raw,echo=0,link={_dir}/ttyMeter pty,raw,echo=0,link={_dir}/ttySim") {
+            $"pty,raw,echo=0,link={MeterPort} pty,raw,echo=0,link={SimPort}") {
             UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
         });
         AppFixture.WaitUntil(() => File.Exists(MeterPort) && File.Exists(SimPort), "pty pair");
