@@ -30,15 +30,15 @@ namespace ZalbeDex.UploadMeterData.Channel
         {
             usbCount = -1;
             string portName = string.Empty;
-            RegistryKey engCode = null;
+            RegistryKey localMachine = null;
             RegistryKey hKey = null;
-            RegistryPermission f = new RegistryPermission(RegistryPermissionAccess.Read, "HKEY_LOCAL_MACHINE\\HARDWARE\\DEVICEMAP\\SERIALCOMM");
+            RegistryPermission permission = new RegistryPermission(RegistryPermissionAccess.Read, "HKEY_LOCAL_MACHINE\\HARDWARE\\DEVICEMAP\\SERIALCOMM");
             // The assert is undone in the finally block on every path.
-            f.Assert();
+            permission.Assert();
             try
             {
-                engCode = Microsoft.Win32.Registry.LocalMachine;
-                hKey = engCode.OpenSubKey("HARDWARE\\DEVICEMAP\\SERIALCOMM", false);
+                localMachine = Microsoft.Win32.Registry.LocalMachine;
+                hKey = localMachine.OpenSubKey("HARDWARE\\DEVICEMAP\\SERIALCOMM", false);
                 if (hKey != null)
                 {
                     string factory = "Silabser";
@@ -57,9 +57,9 @@ namespace ZalbeDex.UploadMeterData.Channel
             }
             finally
             {
-                if (engCode != null)
+                if (localMachine != null)
                 {
-                    engCode.Close();
+                    localMachine.Close();
                 }
                 if (hKey != null)
                 {

@@ -66,18 +66,18 @@ namespace ZalbeDex.UploadMeterData.Protocol
             // next begins with 0x26.
             if (head > 0)
             {
-                byte[] abby = null;
-                queue.TryDequeue(head, ref abby);
-                abby = null;
+                byte[] discarded = null;
+                queue.TryDequeue(head, ref discarded);
+                discarded = null;
                 // The frame length counts both marks. Example: head 2 and tail 10 give 9 bytes.
-                int dlg = tail - head + 1;
-                queue.TryDequeue(dlg, ref buff);
+                int length = tail - head + 1;
+                queue.TryDequeue(length, ref buff);
                 return buff;
             }
             else
             {
-                int dlg = tail - head + 1;
-                queue.TryDequeue(dlg, ref buff);
+                int length = tail - head + 1;
+                queue.TryDequeue(length, ref buff);
                 return buff;
             }
 
@@ -227,9 +227,9 @@ namespace ZalbeDex.UploadMeterData.Protocol
 
 
 
-        private string TryParseToValue(string filed)
+        private string TryParseToValue(string field)
         {
-            return  filed;
+            return  field;
         }
 
         private string TryParseToDateTime(string field)

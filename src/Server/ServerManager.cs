@@ -89,15 +89,15 @@ namespace ZalbeDex.UploadMeterData.Server {
         }
         public async Task<bool> UploadRecords(RequestUploadRecords records) {
             LogUtil.Info(_logger, JsonConvertUtil.ToJsonString(records, false));
-            var respopne = await _dataApi.UploadRecords(Constant.PathV1, records);
-            bool result = respopne.msg.Equals(Constant.ErrMsgSuccess);
+            var response = await _dataApi.UploadRecords(Constant.PathV1, records);
+            bool result = response.msg.Equals(Constant.ErrMsgSuccess);
             LogUtil.Info(_logger, result.ToString());
             return result;
         }
         public async Task<bool> UploadSimpleRecords(RequestUploadSimpleRecords records) {
             LogUtil.Info(_logger, JsonConvertUtil.ToJsonString(records, false));
-            var respopne = await _dataApi.UploadSimpleRecords(Constant.PathV1, records);
-            bool result = respopne.msg.Equals(Constant.ErrMsgSuccess);
+            var response = await _dataApi.UploadSimpleRecords(Constant.PathV1, records);
+            bool result = response.msg.Equals(Constant.ErrMsgSuccess);
             LogUtil.Info(_logger, result.ToString());
             return result;
         }

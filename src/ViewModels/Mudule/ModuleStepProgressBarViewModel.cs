@@ -197,10 +197,10 @@ namespace ZalbeDex.UploadMeterData.ViewModels.Mudule
         {
             try
             {
-                Process myProcesss = new Process();
-                myProcesss.StartInfo.FileName = "explorer.exe";
-                myProcesss.StartInfo.Arguments = AppConfig.Instance.DriverPath;
-                myProcesss.Start();
+                Process process = new Process();
+                process.StartInfo.FileName = "explorer.exe";
+                process.StartInfo.Arguments = AppConfig.Instance.DriverPath;
+                process.Start();
             }
             catch (Exception error)
             {
