@@ -11,7 +11,7 @@ namespace ZalbeDex.UploadMeterData
     {
         private static readonly ILog _logger = LogManager.GetLogger(typeof(InvoiceHelper));
         
-        public static Task RescheduleAppointments()
+        public static Task Initialize()
         {
             // Runs on the thread pool. Config initializes before the server manager, and a failure
             // in either faults the returned task and skips the logging.

@@ -15,7 +15,7 @@ public static class Program {
     [STAThread]
     public static void Main() {
         XmlConfigurator.Configure(AppConfig.Instance.LogConfig);
-        InvoiceHelper.RescheduleAppointments().Wait();
+        InvoiceHelper.Initialize().Wait();
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
         RegisterServices();

@@ -40,7 +40,7 @@ namespace ZalbeDex.UploadMeterData
         public static string KetoneUnit { get { return Resources.upload_data_text_ketoneUnit; } }
         public static string MmolL { get { return Resources.upload_data_text_mmolL; } }
         public static string MgDl { get { return Resources.upload_data_text_mgDl; } }
-        public static string TotalTemplete { get { return Resources.upload_data_text_totalTemplete; } }
+        public static string TotalTemplate { get { return Resources.upload_data_text_totalTemplete; } }
         public static string Login { get { return Resources.login_default_button_login; } }
         public static string EnterYourAccount { get { return Resources.login_default_text_enterAccount; } }
         /// <summary>
@@ -96,7 +96,7 @@ namespace ZalbeDex.UploadMeterData
         public static string CrcError { get { return Resources.upload_guide_tip_dataCrcError; } }
         public static string CmdError { get { return Resources.upload_guide_tip_dataCmdError; } }
         public static string EmailError { get { return Resources.login_default_tip_wrongEmail; } }
-        public static string LengthErrorTemperate { get { return Resources.common_default_tip_lengthErrorTemplete; } }
+        public static string LengthErrorTemplate { get { return Resources.common_default_tip_lengthErrorTemplete; } }
         public static string PleaseInputKeyword { get { return Resources.upload_guide_input_enterKeyword; } }
         public static string NoData { get { return Resources.upload_guide_tip_noData; } }
         public static string ExportSuccess { get { return Resources.upload_guide_tip_exportSuccess; } }

@@ -206,7 +206,7 @@ namespace ZalbeDex.UploadMeterData.Controller
             List<byte> lstReceiveBytes = cache.Take(bytesToRead).ToList();
             // A chunk with a frame start begins a new header, and earlier header bytes are
             // dropped; chunks after it are collected until a separator closes the header.
-            if (lstReceiveBytes.Contains(ProtocolBase.Strear))
+            if (lstReceiveBytes.Contains(ProtocolBase.Start))
             {
                 _countList.Clear();
                 _countList.AddRange(lstReceiveBytes);
@@ -223,7 +223,7 @@ namespace ZalbeDex.UploadMeterData.Controller
                 if (_countList.Count > 0) //开始数据
                 {
                     _countList.AddRange(lstReceiveBytes);
-                    int index = _countList.FindIndex(item => item == ProtocolBase.Strear);
+                    int index = _countList.FindIndex(item => item == ProtocolBase.Start);
                     byte[] temp = _countList.Skip(index).ToArray();
                     var temps = Encoding.ASCII.GetString(temp);
                      LogUtil.Info(logger, "开始数据:" + temps);

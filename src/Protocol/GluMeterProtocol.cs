@@ -15,7 +15,7 @@ namespace ZalbeDex.UploadMeterData.Protocol
 {
     public class GluMeterProtocol
     {
-        public readonly byte STREAR;
+        public readonly byte START;
         public readonly byte REAR;
         public readonly byte SPLITE;
 
@@ -28,7 +28,7 @@ namespace ZalbeDex.UploadMeterData.Protocol
 
         public GluMeterProtocol()
         {
-            this.STREAR = (byte)0x26;
+            this.START = (byte)0x26;
             this.REAR = (byte)0x0D;
             this.SPLITE = (byte)0x1E;        //RS  信号分隔符 ASCII 为（30D）16进制为1E
 
@@ -51,7 +51,7 @@ namespace ZalbeDex.UploadMeterData.Protocol
             }
             // The index of the first 0x26 start mark and of the first 0x0D end mark are both found
             // by scanning from the front of the queue.
-            int head = this.SearchMark(queue, STREAR);
+            int head = this.SearchMark(queue, START);
             if (head < 0)
             {
                 return null;

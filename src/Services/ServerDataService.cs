@@ -30,13 +30,13 @@ namespace ZalbeDex.UploadMeterData.Services {
             _periods = await ServerManager.Instance.GetUserBgmProperties(ServerManager.Instance.UserId, true);
         }
 
-        public async Task<bool> UploadRecords(string meterSn, List<IGluTestResultModel> _records) {
-            return await UploadRecordsV2(meterSn, _records);
+        public async Task<bool> UploadRecords(string meterSn, List<IGluTestResultModel> records) {
+            return await UploadRecordsV2(meterSn, records);
         }
-        private async Task<bool> UploadRecordsV2(string meterSn, List<IGluTestResultModel> _records) {
+        private async Task<bool> UploadRecordsV2(string meterSn, List<IGluTestResultModel> records) {
             var uploadData = new RequestUploadSimpleRecords() {
                 userId = ServerManager.Instance.UserId,
-                obsList = _records.Select(item => {
+                obsList = records.Select(item => {
                     return new SimpleObs() {
                         value = item.Result,
                         meter = meterSn,
@@ -47,21 +47,21 @@ namespace ZalbeDex.UploadMeterData.Services {
             return await ServerManager.Instance.UploadSimpleRecords(uploadData);
         }
 
-        private async Task<bool> UploadRecordsV1(string meterSn, List<IGluTestResultModel> _records) {
-            int unitId = ServerManager.Instance.UserId;
+        private async Task<bool> UploadRecordsV1(string meterSn, List<IGluTestResultModel> records) {
+            int userId = ServerManager.Instance.UserId;
             var uploadData = new RequestUploadRecords() {
 
-                obs = _records.Select(item => {
+                obs = records.Select(item => {
                     int conceptId = GetTestPeriod(TimeUtil.forceParseByInvariantCulture(item.TestTime).TimeOfDay).concept.conceptId;
                     return new ObsItem() {
-                        unitId = unitId,
+                        unitId = userId,
                         value = item.Result,
                         conceptId = conceptId,
                         orderConceptId = null,
                         orderId = null,
                         meter = meterSn,
                         obsDatetime = TimeUtil.ConvertUtcString(item.TestTime),
-                        userId = unitId
+                        userId = userId
                     };
                 }).ToList()
             };

@@ -47,7 +47,7 @@ public class AppFixture : IDisposable {
         _cloud = StartCloud(port, WriteCloudData());
         WriteConfig(CloudUrl);
         SerialHost.MonoSerialEvents.Apply();
-        InvoiceHelper.RescheduleAppointments().Wait();
+        InvoiceHelper.Initialize().Wait();
 
         var shown = new ManualResetEventSlim();
         var ui = new Thread(() => {

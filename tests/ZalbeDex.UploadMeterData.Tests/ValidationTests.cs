@@ -20,7 +20,7 @@ namespace ZalbeDex.UploadMeterData.Tests
             {
                 rule.ErrorText = null;
                 Assert.False(rule.Validate(null, new string('a', length)));
-                Assert.Equal(StringId.LengthErrorTemperate + " 6~20", rule.ErrorText);
+                Assert.Equal(StringId.LengthErrorTemplate + " 6~20", rule.ErrorText);
             }
         }
 
@@ -71,7 +71,7 @@ namespace ZalbeDex.UploadMeterData.Tests
             Assert.True(new LengthRegexValidation(0, 3).Validate(null, null));
             var rule = new LengthRegexValidation(1, 3);
             Assert.False(rule.Validate(null, null));
-            Assert.Equal(StringId.LengthErrorTemperate + " 1~3", rule.ErrorText);
+            Assert.Equal(StringId.LengthErrorTemplate + " 1~3", rule.ErrorText);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace ZalbeDex.UploadMeterData.Device.Protocol
         /// <summary>
         /// Frame start byte, which is also the first byte of every request.
         /// </summary>
-        public static readonly byte Strear = 0x26;
+        public static readonly byte Start = 0x26;
         public static readonly byte Rear = 0x0D;
         /// <summary>
         /// Separates records inside an all-records reply.
@@ -109,8 +109,8 @@ namespace ZalbeDex.UploadMeterData.Device.Protocol
             {
                 return null;
             }
-            int strearIndex = this.SearchMark(queue, Strear);
-            if (strearIndex < 0)
+            int startIndex = this.SearchMark(queue, Start);
+            if (startIndex < 0)
             {
                 return null;
             }
@@ -124,19 +124,19 @@ namespace ZalbeDex.UploadMeterData.Device.Protocol
                 return null;
             }
 
-            if (strearIndex > 0)
+            if (startIndex > 0)
             {
                 byte[] head = null;
-                queue.TryDequeue((int) strearIndex, ref head);
+                queue.TryDequeue((int) startIndex, ref head);
                 head = null;
                 // For a start at 3 and an end at 20 the frame is 18 bytes, taken after the first 3
                 // are discarded.
-                int length = tailIndex - strearIndex + 1;
+                int length = tailIndex - startIndex + 1;
                 queue.TryDequeue((int) length, ref frame);
             }
             else
             {
-                int length = tailIndex - strearIndex + 1;
+                int length = tailIndex - startIndex + 1;
                 queue.TryDequeue((int) length, ref frame);
             }
 

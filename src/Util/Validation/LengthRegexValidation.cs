@@ -21,7 +21,7 @@ namespace ZalbeDex.UploadMeterData.Util.Validation
 
             this.ValidationParam = new ValidationParam[]
             {
-                new ValidationParam(){Regex = validator.ToString(), ErrorText = String.Format("{0} {1}~{2}",StringId.LengthErrorTemperate,min,max) },
+                new ValidationParam(){Regex = validator.ToString(), ErrorText = String.Format("{0} {1}~{2}",StringId.LengthErrorTemplate,min,max) },
             };
         }
     }
