@@ -14,8 +14,7 @@ namespace ZalbeDex.UploadMeterData.Model
 			get {
                 try
                 {
-                    var icon = new Bitmap(AppConfig.Instance.BuildResourcePath(IconPath));
-                    return icon;
+                    return new Bitmap(AppConfig.Instance.BuildResourcePath(IconPath));
                 }
                 catch (Exception)
                 {

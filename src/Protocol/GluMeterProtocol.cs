@@ -28,9 +28,9 @@ namespace ZalbeDex.UploadMeterData.Protocol
 
         public GluMeterProtocol()
         {
-            this.START = (byte)0x26;
-            this.REAR = (byte)0x0D;
-            this.SPLITE = (byte)0x1E;        //RS  信号分隔符 ASCII 为（30D）16进制为1E
+            this.START = 0x26;
+            this.REAR = 0x0D;
+            this.SPLITE = 0x1E;        //RS  信号分隔符 ASCII 为（30D）16进制为1E
 
             this.hexConverter = new HexConverter();
         }
@@ -68,7 +68,6 @@ namespace ZalbeDex.UploadMeterData.Protocol
             {
                 byte[] discarded = null;
                 queue.TryDequeue(head, ref discarded);
-                discarded = null;
                 // The frame length counts both marks. Example: head 2 and tail 10 give 9 bytes.
                 int length = tail - head + 1;
                 queue.TryDequeue(length, ref buff);
@@ -108,13 +107,10 @@ namespace ZalbeDex.UploadMeterData.Protocol
         {
             // A frame that fails the checksum, or has no 0x06 separator, throws before any field
             // is read.
-            bool checkCRC = CheckCRC(frame);
-            if (!checkCRC)
+            if (!CheckCRC(frame))
             {
                 throw new Exception(StringId.CrcError);
             }
-
-            byte packinfo = frame[1];
 
             // Only frames whose third byte is 0x5A are parsed as records; any other byte throws
             // with the command error.
@@ -238,7 +234,7 @@ namespace ZalbeDex.UploadMeterData.Protocol
             string day = field.Substring(2, 2);//日
             // The year is two digits with "20" put in front. Example: "0315241430" gives
             // 2024-03-15 14:30.
-            string year = 20.ToString() + field.Substring(4, 2);
+            string year = "20" + field.Substring(4, 2);
             string hour = field.Substring(6, 2);//时
             string minute = field.Substring(8, 2);//分
             // An invalid date or a non-numeric field throws here, and that fails the whole frame.
@@ -249,7 +245,7 @@ namespace ZalbeDex.UploadMeterData.Protocol
         {
             string month = fields[0];//月
             string day = fields[1];//日
-            string year = 20.ToString() + fields[2];
+            string year = "20" + fields[2];
             string hour = fields[3];//时
             string minute = fields[4];//分
             DateTime dateTime = new DateTime(int.Parse(year), int.Parse(month), int.Parse(day), int.Parse(hour), int.Parse(minute), 0);

@@ -48,7 +48,7 @@ namespace ZalbeDex.UploadMeterData.Services {
         public async Task<bool> Login(string account, string password) {
             var requestLogin = new RequestLogin() { Username = account, Password = password, GrantType = "password" };
             _responseLogin = await ServerManager.Instance.Login(requestLogin);
-            return await Task.FromResult(true);
+            return true;
         }
 
         public Action OnTokenExpired { get; set; }

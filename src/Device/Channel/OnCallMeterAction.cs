@@ -77,7 +77,7 @@ namespace ZalbeDex.UploadMeterData.Device.Channel
                 new ProtocolSharp(),
                 new ProtocolGK(),
                 new ProtocolGU()
-            }.ToList();
+            };
             _queue = new CircularBuffer<byte>(Capacity);
             _decodeSubject = new Subject<bool>();
             // Every data arrival pushes true into this subject, and the subscriber starts one
@@ -277,7 +277,7 @@ namespace ZalbeDex.UploadMeterData.Device.Channel
             LogUtil.Info(_logger, $"发送指令:{DataFormatProcessor.BytesToHexString(cmd)}");
             _loop = false;
             // Wait ActionDelay seconds before sending so the meter is ready for the next command.
-            System.Threading.Thread.Sleep(TimeSpan.FromSeconds(AppConfig.Instance.Config.TransmissionConfig.ActionDelay));
+            Thread.Sleep(TimeSpan.FromSeconds(AppConfig.Instance.Config.TransmissionConfig.ActionDelay));
             _cache = new byte[Capacity];
             _queue.Reset();
             _serialPortChannel.Write(cmd, 0, cmd.Length);
@@ -296,7 +296,7 @@ namespace ZalbeDex.UploadMeterData.Device.Channel
             }
             // A no-op if the decoder already set a result in the same moment.
             _tcs.TrySetCanceled();
-            return await Task.FromResult(false);
+            return false;
         }
 
 

@@ -126,18 +126,17 @@ namespace ZalbeDex.UploadMeterData.Device.Protocol
 
             if (startIndex > 0)
             {
-                byte[] head = null;
-                queue.TryDequeue((int) startIndex, ref head);
-                head = null;
+                byte[] discarded = null;
+                queue.TryDequeue(startIndex, ref discarded);
                 // For a start at 3 and an end at 20 the frame is 18 bytes, taken after the first 3
                 // are discarded.
                 int length = tailIndex - startIndex + 1;
-                queue.TryDequeue((int) length, ref frame);
+                queue.TryDequeue(length, ref frame);
             }
             else
             {
                 int length = tailIndex - startIndex + 1;
-                queue.TryDequeue((int) length, ref frame);
+                queue.TryDequeue(length, ref frame);
             }
 
             return frame;
@@ -348,7 +347,7 @@ namespace ZalbeDex.UploadMeterData.Device.Protocol
 
             // The checksum lies between the separator and the final end byte; for a 20-byte frame
             // with the separator at 15 that is 3 bytes.
-            int crcsLength = (int) (frame.Length - 1 - (crcIndex + 1));
+            int crcsLength = frame.Length - 1 - (crcIndex + 1);
 
             byte[] orginCrcs = frame.Skip(crcIndex + 1).Take(crcsLength).ToArray();
             byte[] crcS = CRC.AscIICRC16(frame.Take(crcIndex).ToArray());

@@ -76,7 +76,7 @@ public class LogInterceptor : HttpClientHandler
         }
         catch (Exception e)
         {
-            LogUtil.Error(_logger, e, "response", resString.ToString());
+            LogUtil.Error(_logger, e, "response", resString);
             throw e;
         }
     }

@@ -8,21 +8,19 @@ namespace ZalbeDex.UploadMeterData.Util.File {
             if (!AppConfig.Instance.Debug) {
                 return;
             }
-            string content2 = Build(content);
-            logger.Debug(content2);
+            logger.Debug(Build(content));
         }
 
         public static void Info(ILog logger, params string[] content) {
-            string content2 = Build(content);
-            logger.Info(content2);
+            logger.Info(Build(content));
         }
 
         public static void Error(ILog logger, Exception e, params string[] content) {
-            string content2 = Build(content);
+            string message = Build(content);
             if (e == null) {
-                logger.Error(content2);
+                logger.Error(message);
             } else {
-                logger.Error(content2, e);
+                logger.Error(message, e);
             }
         }
 

@@ -174,7 +174,7 @@ namespace ZalbeDex.UploadMeterData.ViewModels.Mudule
                     else if (res == CheckResult.ErrorConnect || res == CheckResult.ErrorSn || res == CheckResult.ErrorName || res == CheckResult.ErrorTime)
                         Error = StringId.NotFindMeter;
                     else
-                        if (!Regex.IsMatch(((_onCallMeter.MeterName)), this.CurrentSelectMeter.NameMatch))
+                        if (!Regex.IsMatch(_onCallMeter.MeterName, this.CurrentSelectMeter.NameMatch))
                         Error = StringId.SelectWrongMeter;
                     else
                         this.StepIndex = ++this.StepIndex;

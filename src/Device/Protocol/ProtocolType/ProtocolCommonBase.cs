@@ -30,7 +30,7 @@ namespace ZalbeDex.UploadMeterData.Device.Protocol.ProtocolType
             string month = dateTime.Substring(0, 2);
             string day = dateTime.Substring(2, 2);
             // Two-digit years are read as 2000-2099.
-            string year =20.ToString() + dateTime.Substring(4, 2);
+            string year ="20" + dateTime.Substring(4, 2);
             string hour = dateTime.Substring(6, 2);
             string minute = dateTime.Substring(8, 2);
 

@@ -49,7 +49,7 @@ namespace ZalbeDex.UploadMeterData.Device.Protocol.ProtocolType
             string day = fields[1];
             // The meter sends a two-digit year, so "20" is prefixed; fields[2] = "24" gives year
             // 2024. A one-digit year field would give the wrong century.
-            string year = 20.ToString() + fields[2];
+            string year = "20" + fields[2];
             string hour = fields[3];
             string minute = fields[4];
             // int.Parse and the DateTime constructor throw on a non-numeric or out-of-range field
