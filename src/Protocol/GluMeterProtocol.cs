@@ -114,7 +114,7 @@ namespace ZalbeDex.UploadMeterData.Protocol
 
             // Only frames whose third byte is 0x5A are parsed as records; any other byte throws
             // with the command error.
-            if (frame[2] == 0x5A)
+            if (frame[2] == GluMeterProtocolEx.CMD_ALL_RECORDS)
             {
                 int crcindex = SearchCRCIndex(frame, this.crcSplit);
                 // The checksum separator and everything after it are dropped, so only the header

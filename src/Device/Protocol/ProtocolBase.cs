@@ -45,10 +45,10 @@ namespace ZalbeDex.UploadMeterData.Device.Protocol
         public static readonly string PROTOCAL_D_STR = Encoding.ASCII.GetString(new byte[] { PROTOCAL_D });
 
         public static readonly byte DEFAULT_PROTOCAL = ProtocolBase.PROTOCAL_D;
-        public static readonly byte[] GET_NAME_PRE = new byte[] { 0x26, DEFAULT_PROTOCAL, CMD_NAME, 0x20 };
-        public static readonly byte[] GET_SN_PRE = new byte[] { 0x26, DEFAULT_PROTOCAL, CMD_SN, 0x20 };
-        public static readonly byte[] GET_SET_TIME_PRE = new byte[] { 0x26, DEFAULT_PROTOCAL, CMD_TIME, 0x20 };
-        public static readonly byte[] GET_ALL_RECORDS_PRE = new byte[] { 0x26, DEFAULT_PROTOCAL, CMD_ALL_RECORDS, 0x20 };
+        public static readonly byte[] GET_NAME_PRE = new byte[] { Start, DEFAULT_PROTOCAL, CMD_NAME, 0x20 };
+        public static readonly byte[] GET_SN_PRE = new byte[] { Start, DEFAULT_PROTOCAL, CMD_SN, 0x20 };
+        public static readonly byte[] GET_SET_TIME_PRE = new byte[] { Start, DEFAULT_PROTOCAL, CMD_TIME, 0x20 };
+        public static readonly byte[] GET_ALL_RECORDS_PRE = new byte[] { Start, DEFAULT_PROTOCAL, CMD_ALL_RECORDS, 0x20 };
  
         public static readonly string HI = "HI";
         public static readonly string LO = "LO";
@@ -167,7 +167,7 @@ namespace ZalbeDex.UploadMeterData.Device.Protocol
 
             List<IGluTestResultModel> models;
             // Byte 2 is the command byte, after the start byte and the protocol byte.
-            if (frame[2] == 0x5A)
+            if (frame[2] == CMD_ALL_RECORDS)
             {
                 int crcIndex = SearchCRCIndex(frame, CrcSplit);
                 // Cuts off the checksum and end mark so that only the header and the records are

@@ -97,7 +97,7 @@ namespace ZalbeDex.UploadMeterData.ViewModels.Mudule
         {            
             this._onCallMeter = new OnCallMeterAction();
             this.GridControlDataSource = new BindingList<Record>();
-            this.UpdateValue(0);
+            this.UpdateValue((int)DownLoadStep.StepSelectDevice);
         }
         #endregion 底部数据上传与下载 完成
 
