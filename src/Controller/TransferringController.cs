@@ -27,7 +27,7 @@ namespace ZalbeDex.UploadMeterData.Controller
         /// Counts reads that returned data; the transferring view is started only when this first
         /// reaches 1.
         /// </summary>
-        private int receiveSemaphore;
+        private int receiveCount;
         private bool hasReceived;
         private System.DateTime receiveTimestamps;
 
@@ -62,7 +62,7 @@ namespace ZalbeDex.UploadMeterData.Controller
             // taken out.
             this.queue = new CircularBuffer<byte>(40*1024);
             hasReceived = false;
-            receiveSemaphore = 0;
+            receiveCount = 0;
         }
 
         public TransferringController(SerialPortChannel channel, IGluTestResultModeView modeView, ITransferringView transferringView, ILog logger) :
@@ -178,12 +178,12 @@ namespace ZalbeDex.UploadMeterData.Controller
                 PreProcessDatas(bytesToRead);
                 this.receiveTimestamps = System.DateTime.Now;
                 this.hasReceived = true;
-                receiveSemaphore++;
+                receiveCount++;
             }
 
             // The view starts once, on the first read that carries data; later reads only raise
             // the count.
-            if (bytesToRead > 0 && this.receiveSemaphore == 1)
+            if (bytesToRead > 0 && this.receiveCount == 1)
             {
                 this.transferringView.Start();
             }
