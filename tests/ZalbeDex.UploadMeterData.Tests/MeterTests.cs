@@ -259,11 +259,10 @@ public class MeterTests : AppTests {
             _app.MainWindow.BeginInvoke(new Action(() => module.ViewModel.OnExportDatas(module.GridView)));
             AnswerSaveDialog(path);
             _app.Messages.WaitFor(StringId.ExportSuccess);
-            var sheet = MiniExcelLibs.MiniExcel.Query(path, useHeaderRow: true).Cast<IDictionary<string, object>>()
-                .Select(row => string.Join(";", row.Values)).ToList();
-            Assert.Equal(Rows(module), sheet);
+            var sheet = MiniExcelLibs.MiniExcel.Query(path, useHeaderRow: true).Cast<IDictionary<string, object>>().ToList();
+            Assert.Equal(Rows(module), sheet.Select(row => string.Join(";", row.Values)));
             Assert.Equal(new[] { StringId.ID, StringId.Value, StringId.Time, StringId.Period, StringId.Unit, StringId.TestType, StringId.Control },
-                MiniExcelLibs.MiniExcel.Query(path, useHeaderRow: true).Cast<IDictionary<string, object>>().First().Keys);
+                sheet.First().Keys);
 
             _app.MainWindow.BeginInvoke(new Action(() => module.ViewModel.OnExportDatas(module.GridView)));
             AnswerSaveDialog(null);
